@@ -170,9 +170,9 @@ namespace PS3
         {
             lock (DebugStartupLock)
             {
-                // Subscribers are told CONNECTED before the flag is set and before the reader
+                // Subscribers are told On before the flag is set and before the reader
                 // thread exists, so a handler must not rely on Connected being true yet.
-                RaiseMachineStatusEvent(etMachineStatus.CONNECTED);
+                RaiseMachineStatusEvent(etMachineStatus.On);
                 this.m_bConnected = true;
 
                 m_readThread = new Thread(new ThreadStart(DebugThreadProc));
@@ -520,7 +520,7 @@ namespace PS3
             {
                 this.DebugLog = new cPS3DebugLog(this);
                 // Status reported by the debug log is routed into this machine's Status. This must
-                // be hooked before ConnectTo, because ConnectTo raises CONNECTED straight away.
+                // be hooked before ConnectTo, because ConnectTo raises On straight away.
                 this.DebugLog.MachineStatusChangeEvent += new EventHandler<cMachineStatusEventArgs>(this.MachineStatusEvent);
                 this.DebugLog.ConnectTo(this);
             }
@@ -660,7 +660,7 @@ namespace PS3
         /// </summary>
         public void Reboot()
         {
-            Reboot(etRebootType.HEAVY);
+            Reboot(etRebootType.Warm);
         }
 
         /// <summary>
@@ -668,7 +668,7 @@ namespace PS3
         /// </summary>
         public void RebootCold()
         {
-            Reboot(etRebootType.COLD);
+            Reboot(etRebootType.Cold);
         }
 
         /// <summary>
@@ -676,15 +676,15 @@ namespace PS3
         /// </summary>
         public void Reboot(etRebootType type)
         {
-            // The reboot type is only logged. The same "-r" command is sent for HEAVY and COLD.
+            // The reboot type is only logged. The same "-r" command is sent for Warm and Cold.
             Log.Log__Warning(String.Format("{0} {1} rebooting.", IP.ToString(), type.ToString()));
             String run = Environment.ExpandEnvironmentVariables(SDK_PS3_RUN_EXE);
             String args = String.Format("-t {0} -r ", IP.ToString());
             if (true == cMachineUtils.ExecuteWaitAndLogResult(run, args, DELAY_REBOOT))
             {
-                // Status becomes CONNECTED only when ps3run reports success; on failure, Status
+                // Status becomes On only when ps3run reports success; on failure, Status
                 // keeps its previous value.
-                Status = etMachineStatus.CONNECTED;
+                Status = etMachineStatus.On;
                 // MachineStatusEvent only stores the status locally, so external subscribers are
                 // not notified from here.
                 if (null != m_MachineStatusChangeEvent)
@@ -765,9 +765,9 @@ namespace PS3
 
             if (true == cMachineUtils.ExecuteWaitAndLogResult(run, args_ps3run, DELAY_START))
             {
-                // Status becomes RUNNING only when the launch command reports success; a failed
+                // Status becomes Running only when the launch command reports success; a failed
                 // launch leaves Status as it was.
-                Status = etMachineStatus.RUNNING;
+                Status = etMachineStatus.Running;
                 if (null != m_MachineStatusChangeEvent)
                     MachineStatusEvent(this, new cMachineStatusEventArgs(this, Status));
             }
