@@ -685,10 +685,8 @@ namespace PS3
                 // Status becomes On only when ps3run reports success; on failure, Status
                 // keeps its previous value.
                 Status = etMachineStatus.On;
-                // MachineStatusEvent only stores the status locally, so external subscribers are
-                // not notified from here.
                 if (null != m_MachineStatusChangeEvent)
-                    MachineStatusEvent(this, new cMachineStatusEventArgs(this, Status));
+                    m_MachineStatusChangeEvent(this, new cMachineStatusEventArgs(this, Status));
             }
         }
 
@@ -769,7 +767,7 @@ namespace PS3
                 // launch leaves Status as it was.
                 Status = etMachineStatus.Running;
                 if (null != m_MachineStatusChangeEvent)
-                    MachineStatusEvent(this, new cMachineStatusEventArgs(this, Status));
+                    m_MachineStatusChangeEvent(this, new cMachineStatusEventArgs(this, Status));
             }
         }
 
