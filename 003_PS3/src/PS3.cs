@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Drawing;
@@ -190,7 +191,8 @@ namespace PS3
         public void Disconnect()
         {
             System.Console.WriteLine("aborting debuglog");
-            // Disconnect only sets flags; it does not stop or join the reader thread.
+            // Disconnect only sets flags; the reader thread ends at its next poll and is not
+            // joined here.
             m_bForceDisconnect = true;
             m_bConnected = false;
             System.GC.Collect();
@@ -202,14 +204,47 @@ namespace PS3
         public void ThreadKillAndWait()
         {
             System.Console.WriteLine("m_readThread.Abort()");
+            m_readThread.Abort();
             System.Console.WriteLine("m_readThread.Join()");
+            m_readThread.Join();
         }
         #endregion
 
         #region Private Methods
 
+        /// <summary>
+        /// Polls the Target Manager for the kit's TTY until Disconnect, raising each line while
+        /// enabled; a failed poll raises Exception and ends the thread.
+        /// </summary>
         private void DebugThreadProc()
         {
+            try
+            {
+                while (!m_bForceDisconnect)
+                {
+                    using (Process p = new Process())
+                    {
+                        p.StartInfo.CreateNoWindow = true;
+                        p.StartInfo.UseShellExecute = false;
+                        p.StartInfo.RedirectStandardOutput = true;
+                        p.StartInfo.FileName = Environment.ExpandEnvironmentVariables(cPS3.SDK_PS3_TM_EXE);
+                        p.StartInfo.Arguments = String.Format("-t {0} -tty", Machine.IP.ToString());
+                        p.Start();
+                        String line;
+                        while (null != (line = p.StandardOutput.ReadLine()))
+                        {
+                            if (Enabled && null != this.m_DebugTextEvent)
+                                this.m_DebugTextEvent(this, new cDebugLogTextEventArgs(Machine, line));
+                        }
+                        p.WaitForExit();
+                    }
+                    Thread.Sleep(cPS3.INTERVAL_POLL);
+                }
+            }
+            catch (Exception e) when (!(e is ThreadAbortException))
+            {
+                RaiseMachineStatusEvent(etMachineStatus.Exception);
+            }
         }
 
         /// <summary>
@@ -264,6 +299,10 @@ namespace PS3
         /// happens inside StartupLock, it also spaces out launches across every kit.
         /// </summary>
         public static readonly int INTERVAL_START = 100;
+        /// <summary>
+        /// INTERVAL_POLL is the sleep in milliseconds between two polls of a kit's debug output.
+        /// </summary>
+        public static readonly int INTERVAL_POLL = 250;
         public static readonly int DELAY_COPY = 30;
 
         /// <summary>
