@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
 
 namespace Tests
 {
@@ -42,6 +43,24 @@ namespace Tests
         public static void Hold(string ip)
         {
             File.WriteAllText(Path.Combine(Folder(ip), "held"), "");
+        }
+
+        /// <summary>
+        /// The kit prints to its TTY, in one step so that no poll reads half of it.
+        /// </summary>
+        public static void Print(string ip, string text)
+        {
+            string tty = Path.Combine(Folder(ip), "tty");
+            File.WriteAllText(tty + ".new", text);
+            File.Move(tty + ".new", tty);
+        }
+
+        /// <summary>
+        /// Waits until a poll has taken the kit's TTY.
+        /// </summary>
+        public static bool Polled(string ip)
+        {
+            return SpinWait.SpinUntil(() => !File.Exists(Path.Combine(Folder(ip), "tty")), 5000);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using GameInterface;
 using MachineInterface;
 using PS3;
@@ -60,6 +61,9 @@ namespace Tests
             cPS3 machine = new cPS3(Kits.New("127.0.0.21"));
             List<etMachineStatus> events = new List<etMachineStatus>();
             machine.MachineStatusChangeEvent += (s, e) => events.Add(e.Status);
+            List<string> tty = new List<string>();
+            machine.DebugLog.Enabled = true;
+            machine.DebugLog.DebugTextEvent += (s, e) => tty.Add(e.Text);
             string root = Kits.Game("start", "booted");
             cConfiguration missing = new cConfiguration("PS3", "Debug", root, "missing.self", "");
             cConfiguration config = new cConfiguration("PS3", "Debug", root, "game.self", "-config");
@@ -72,8 +76,8 @@ namespace Tests
             machine.Start(game, config, "-caller");
             Assert.Equal(etMachineStatus.Running, machine.Status);
             Assert.Equal(etMachineStatus.Running, Assert.Single(events));
-            Assert.Equal(new[] { root + "/game.self -caller -statsip 127.0.0.21 -config", "booted" },
-                File.ReadAllLines(Path.Combine(Kits.Folder("127.0.0.21"), "tty")));
+            Assert.True(SpinWait.SpinUntil(() => tty.Count == 2, 5000));
+            Assert.Equal(new[] { root + "/game.self -caller -statsip 127.0.0.21 -config", "booted" }, tty);
             machine.Disconnect();
         }
 
