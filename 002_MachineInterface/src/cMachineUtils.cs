@@ -20,34 +20,36 @@ namespace MachineInterface
             // Logged at warning level so every external command shows up even when debug output is
             // filtered out.
             Log.Log__Warning(string.Format("*** ExecuteWaitAndLogResult: {0} {1}", cmd, args), new object[0]);
-            Process p = new Process();
-            p.StartInfo.CreateNoWindow = true;
-            p.StartInfo.UseShellExecute = false;
-            p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            p.StartInfo.FileName = cmd;
-            p.StartInfo.Arguments = args;
-
-            p.Start();
-            // Wait time is in seconds and is scaled to milliseconds, so 30 waits 30000 ms.
-            p.WaitForExit(waitSeconds * 1000);
-            // A process still running after the wait counts as success and is left running; only
-            // an exited process has its exit code checked.
-            bool result = !p.HasExited;
-            if (!result)
+            using (Process p = new Process())
             {
-                result = 0 == p.ExitCode;
+                p.StartInfo.CreateNoWindow = true;
+                p.StartInfo.UseShellExecute = false;
+                p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                p.StartInfo.FileName = cmd;
+                p.StartInfo.Arguments = args;
+
+                p.Start();
+                // Wait time is in seconds and is scaled to milliseconds, so 30 waits 30000 ms.
+                p.WaitForExit(waitSeconds * 1000);
+                // A process still running after the wait counts as success and is left running; only
+                // an exited process has its exit code checked.
+                bool result = !p.HasExited;
                 if (!result)
                 {
-                    Log.Log__Debug(string.Format("Execution of {0} ({1}) failed with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
+                    result = 0 == p.ExitCode;
+                    if (!result)
+                    {
+                        Log.Log__Debug(string.Format("Execution of {0} ({1}) failed with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
+                    }
+                    else
+                    {
+                        Log.Log__Debug(string.Format("Execution of {0} ({1}) succeeded with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
+                    }
+                    // Only exit code zero counts as success.
+                    return 0 == p.ExitCode;
                 }
-                else
-                {
-                    Log.Log__Debug(string.Format("Execution of {0} ({1}) succeeded with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
-                }
-                // Only exit code zero counts as success.
-                return 0 == p.ExitCode;
+                return true;
             }
-            return true;
         }
 
         /// <summary>
@@ -55,11 +57,13 @@ namespace MachineInterface
         /// </summary>
         public static long PingIP(IPAddress ip)
         {
-            Ping p = new Ping();
-            // One echo with a 1000 ms timeout.
-            PingReply reply = p.Send(ip, 1000);
-            if (reply.Status == IPStatus.Success)
-                return reply.RoundtripTime;
+            using (Ping p = new Ping())
+            {
+                // One echo with a 1000 ms timeout.
+                PingReply reply = p.Send(ip, 1000);
+                if (reply.Status == IPStatus.Success)
+                    return reply.RoundtripTime;
+            }
             // Int64.MaxValue marks an unreachable host, so callers comparing round-trip times rank
             // failures last.
             return Int64.MaxValue;
