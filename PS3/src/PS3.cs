@@ -42,17 +42,17 @@ namespace PS3
                 // otherwise the loop retries. This keeps concurrent subscribers from being lost.
                 EventHandler<cDebugLogTextEventArgs> eventHandler =
                     this.m_DebugTextEvent;
-                EventHandler<cDebugLogTextEventArgs> value2;
+                EventHandler<cDebugLogTextEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cDebugLogTextEventArgs> value3 = (EventHandler<cDebugLogTextEventArgs>)
-                        Delegate.Combine(value2, value);
+                    original = eventHandler;
+                    EventHandler<cDebugLogTextEventArgs> updated = (EventHandler<cDebugLogTextEventArgs>)
+                        Delegate.Combine(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cDebugLogTextEventArgs>>(
-                        ref this.m_DebugTextEvent, value3, value2
+                        ref this.m_DebugTextEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
             remove
             {
@@ -60,17 +60,17 @@ namespace PS3
                 // list unchanged.
                 EventHandler<cDebugLogTextEventArgs> eventHandler =
                     this.m_DebugTextEvent;
-                EventHandler<cDebugLogTextEventArgs> value2;
+                EventHandler<cDebugLogTextEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cDebugLogTextEventArgs> value3 = (EventHandler<cDebugLogTextEventArgs>)
-                        Delegate.Remove(value2, value);
+                    original = eventHandler;
+                    EventHandler<cDebugLogTextEventArgs> updated = (EventHandler<cDebugLogTextEventArgs>)
+                        Delegate.Remove(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cDebugLogTextEventArgs>>(
-                        ref this.m_DebugTextEvent, value3, value2
+                        ref this.m_DebugTextEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
         }
 
@@ -81,33 +81,33 @@ namespace PS3
             {
                 EventHandler<cMachineStatusEventArgs> eventHandler =
                     this.m_MachineStatusChangeEvent;
-                EventHandler<cMachineStatusEventArgs> value2;
+                EventHandler<cMachineStatusEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineStatusEventArgs> value3 = (EventHandler<cMachineStatusEventArgs>)
-                        Delegate.Combine(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineStatusEventArgs> updated = (EventHandler<cMachineStatusEventArgs>)
+                        Delegate.Combine(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineStatusEventArgs>>(
-                        ref this.m_MachineStatusChangeEvent, value3, value2
+                        ref this.m_MachineStatusChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
             remove
             {
                 EventHandler<cMachineStatusEventArgs> eventHandler =
                     this.m_MachineStatusChangeEvent;
-                EventHandler<cMachineStatusEventArgs> value2;
+                EventHandler<cMachineStatusEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineStatusEventArgs> value3 = (EventHandler<cMachineStatusEventArgs>)
-                        Delegate.Remove(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineStatusEventArgs> updated = (EventHandler<cMachineStatusEventArgs>)
+                        Delegate.Remove(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineStatusEventArgs>>(
-                        ref this.m_MachineStatusChangeEvent, value3, value2
+                        ref this.m_MachineStatusChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
         }
         #endregion // Class members
@@ -337,33 +337,33 @@ namespace PS3
             {
                 EventHandler<cMachineStatusEventArgs> eventHandler =
                     this.m_MachineStatusChangeEvent;
-                EventHandler<cMachineStatusEventArgs> value2;
+                EventHandler<cMachineStatusEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineStatusEventArgs> value3 = (EventHandler<cMachineStatusEventArgs>)
-                        Delegate.Combine(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineStatusEventArgs> updated = (EventHandler<cMachineStatusEventArgs>)
+                        Delegate.Combine(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineStatusEventArgs>>(
-                        ref this.m_MachineStatusChangeEvent, value3, value2
+                        ref this.m_MachineStatusChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
             remove
             {
                 EventHandler<cMachineStatusEventArgs> eventHandler =
                     this.m_MachineStatusChangeEvent;
-                EventHandler<cMachineStatusEventArgs> value2;
+                EventHandler<cMachineStatusEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineStatusEventArgs> value3 = (EventHandler<cMachineStatusEventArgs>)
-                        Delegate.Remove(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineStatusEventArgs> updated = (EventHandler<cMachineStatusEventArgs>)
+                        Delegate.Remove(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineStatusEventArgs>>(
-                        ref this.m_MachineStatusChangeEvent, value3, value2
+                        ref this.m_MachineStatusChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
         }
 
@@ -377,33 +377,33 @@ namespace PS3
             {
                 EventHandler<cMachineEnabledEventArgs> eventHandler =
                     this.m_MachineEnabledChangeEvent;
-                EventHandler<cMachineEnabledEventArgs> value2;
+                EventHandler<cMachineEnabledEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineEnabledEventArgs> value3 = (EventHandler<cMachineEnabledEventArgs>)
-                        Delegate.Combine(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineEnabledEventArgs> updated = (EventHandler<cMachineEnabledEventArgs>)
+                        Delegate.Combine(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineEnabledEventArgs>>(
-                        ref this.m_MachineEnabledChangeEvent, value3, value2
+                        ref this.m_MachineEnabledChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
             remove
             {
                 EventHandler<cMachineEnabledEventArgs> eventHandler =
                     this.m_MachineEnabledChangeEvent;
-                EventHandler<cMachineEnabledEventArgs> value2;
+                EventHandler<cMachineEnabledEventArgs> original;
                 do
                 {
-                    value2 = eventHandler;
-                    EventHandler<cMachineEnabledEventArgs> value3 = (EventHandler<cMachineEnabledEventArgs>)
-                        Delegate.Remove(value2, value);
+                    original = eventHandler;
+                    EventHandler<cMachineEnabledEventArgs> updated = (EventHandler<cMachineEnabledEventArgs>)
+                        Delegate.Remove(original, value);
                     eventHandler = Interlocked.CompareExchange<EventHandler<cMachineEnabledEventArgs>>(
-                        ref this.m_MachineEnabledChangeEvent, value3, value2
+                        ref this.m_MachineEnabledChangeEvent, updated, original
                     );
                 }
-                while (eventHandler != value2);
+                while (eventHandler != original);
             }
         }
 
