@@ -19,7 +19,7 @@ namespace MachineInterface
         {
             // Logged at warning level so every external command shows up even when debug output is
             // filtered out.
-            Log.Log__Warning(string.Format("*** ExecuteWaitAndLogResult: {0} {1}", cmd, args), new object[0]);
+            Log.Log__Warning(string.Format("*** ExecuteWaitAndLogResult: {0} {1}", cmd, args));
             using (Process p = new Process())
             {
                 p.StartInfo.CreateNoWindow = true;
@@ -39,11 +39,11 @@ namespace MachineInterface
                     result = 0 == p.ExitCode;
                     if (!result)
                     {
-                        Log.Log__Debug(string.Format("Execution of {0} ({1}) failed with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
+                        Log.Log__Debug(string.Format("Execution of {0} ({1}) failed with exit code: {2}.", cmd, args, p.ExitCode));
                     }
                     else
                     {
-                        Log.Log__Debug(string.Format("Execution of {0} ({1}) succeeded with exit code: {2}.", cmd, args, p.ExitCode), new object[0]);
+                        Log.Log__Debug(string.Format("Execution of {0} ({1}) succeeded with exit code: {2}.", cmd, args, p.ExitCode));
                     }
                     // Only exit code zero counts as success.
                     return 0 == p.ExitCode;
